@@ -1,0 +1,7 @@
+namespace MrGrpcStreamView
+{
+    public class MosScrollViewBaseItem
+    {
+        public string Content { get; set; }
+    }
+}
