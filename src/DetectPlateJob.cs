@@ -43,7 +43,7 @@ namespace MrGrpcStreamView {
                 var uuid = resultJson["uuid"];
                 var creditMonthUsed = resultJson["credits_monthly_used"];
                 var creditMonthTotal = resultJson["credits_monthly_total"];
-                var dataType = resultJson["alpr_results"];
+                var dataType = resultJson["data_type"];
                 var epochTime = resultJson["epoch_time"];
 
                 Log(

@@ -5,6 +5,7 @@ using DefaultNamespace;
 using Google.Protobuf;
 using Grpc.Core;
 using Rtspstream;
+using UnityEngine;
 
 namespace MrGrpcStreamView {
     /// <summary>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CielaSpike;
+using DefaultNamespace;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Rtspstream;
