@@ -88,6 +88,10 @@ namespace Example
         private static void Click(string objectName, string methodName)
         {
             var gameObject = Find(objectName);
+            if (gameObject == null)
+            {
+                return;
+            }
             var target = Object.FindObjectsOfType<Component>()
                 .Where(c => c.gameObject == gameObject)
                 .Select(c => (component: c, method: c.GetType().GetMethod(methodName)))
