@@ -28,7 +28,7 @@ namespace MrGrpcStreamView {
          // Reloads from PlayerPrefs before appending, so the field reflects the stored list rather
          // than a stale copy.
          infoList = GetList(CONNECTION_KEY_HOST);
-         if (infoList.Find(v => v.Equals(host)) != null) {
+         if (infoList.Find(v => v.Host.Equals(host) && v.Port.Equals("" + port)) != null) {
             return;
          }
 

@@ -123,7 +123,12 @@ namespace MrGrpcStreamView {
                 catch (RpcException e) {
                     if(shouldKeepCheckServerReady) {
                         serverListener(RETRY_INTERVAL / 1000);
-                        Thread.Sleep(RETRY_INTERVAL);
+                        try {
+                            Thread.Sleep(RETRY_INTERVAL);
+                        }
+                        catch (ThreadInterruptedException ie) {
+                            return;
+                        }
                         RetryCheckServer();       
                     }
                 }

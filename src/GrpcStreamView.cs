@@ -133,6 +133,7 @@ namespace MrGrpcStreamView
         private void StartFpsSchedule()
         {
             Debug.Log("StartFpsSchedule");
+            StopFpsSchedule();
             shouldFpsCheck = true;
             FpsSchedule();
         }
@@ -152,7 +153,14 @@ namespace MrGrpcStreamView
             {
                 while (shouldFpsCheck)
                 {
-                    Thread.Sleep(1000);
+                    try
+                    {
+                        Thread.Sleep(1000);
+                    }
+                    catch (ThreadInterruptedException e)
+                    {
+                        break;
+                    }
                     if (isShowingScreen)
                     {
                         UnityMainThreadDispatcher.Instance().Enqueue(() =>
@@ -206,7 +214,7 @@ namespace MrGrpcStreamView
 
         private IEnumerator GrpcStreamProcedure()
         {
-            startSec = DateTime.Now.Millisecond;
+            startSec = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
             streamData = gsClient.GetStreaming(streamingToken);
             if (streamData != null)
             {
@@ -252,11 +260,12 @@ namespace MrGrpcStreamView
                 }
                 else
                 {
+                    yield return Ninja.JumpToUnity;
                     Debug.LogError("GrpcStreamProcedure streamData NULL");
                     isShowingScreen = false;
                 }
 
-                endSec = DateTime.Now.Millisecond;
+                endSec = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
                 var centiseTemp = 0;
                 if (endSec > startSec)
                 {
@@ -292,7 +301,6 @@ namespace MrGrpcStreamView
                     UnityMainThreadDispatcher.Instance().Enqueue(() =>
                     {
                         StopStreaming();
-                        canStream = true;
                         CheckServer();
                     });
                 }
@@ -301,15 +309,19 @@ namespace MrGrpcStreamView
         
         private void OnPlateDetectResult(List<CarDetectedModel> plateList)
         {
-            carDetectedList.Clear();
+            var detectedList = new List<CarDetectedModel>();
             if (plateList != null && plateList.Count > 0)
             {
                 Log($"OnPlateDetectResult DetectedCount <= {plateList.Count}");
-                carDetectedList.AddRange(plateList);
+                detectedList.AddRange(plateList);
             }
 
             // Warn : not Unity main thread, we need to jump to main
-            UnityMainThreadDispatcher.Instance().Enqueue(DoWithPlateInfoMakeDelay);
+            UnityMainThreadDispatcher.Instance().Enqueue(() =>
+            {
+                carDetectedList = detectedList;
+                DoWithPlateInfoMakeDelay();
+            });
         }
 
         private void DoWithPlateInfoMakeDelay()
@@ -483,6 +495,7 @@ namespace MrGrpcStreamView
                         Debug.Log("CheckServer ready");
                         isCheckingServer = false;
                         screenLoading.Hide();
+                        canStream = true;
                         StartCoroutine(StartStreaming());
                         StartFpsSchedule();
                     }
@@ -796,6 +809,6 @@ namespace MrGrpcStreamView
             SingletonPattern<Logger>.Instance?.LogToFileWithTimeStamp(msg);
         }
 
-        public Color colorSelected = new Color(0, 85, 182);
+        public Color colorSelected = new Color32(0, 85, 182, 255);
     }
 }

@@ -96,8 +96,13 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_Stop_EndsStreaming()
+        public void Job06_Stop_EndsStreaming_WhileConnectingOrStreaming()
         {
+            view.inputHost.text = "127.0.0.1";
+            view.inputPort.text = $"{server.Port}";
+            view.StartStream();
+            Assert.True(Until(() => view.screenLoading.txtLoading.text == "Connecting to server ..."));
+            view.StopBtnClicked();
             server.Start();
             Connect();
 
@@ -105,6 +110,7 @@ namespace Tests
 
             AssertNoMoreFrames();
             Assert.Contains("영상 수신을 중지하였습니다", StatusRows.Last().Message);
+            Assert.DoesNotContain("ThreadInterruptedException", Log);
         }
 
         [Fact]
@@ -112,6 +118,7 @@ namespace Tests
         {
             server.Start();
             Connect();
+            var servedIn20Frames = ServedIn(20);
 
             server.Stop();
             Assert.True(Until(() => view.screenLoading.gameObject.activeSelf));
@@ -119,6 +126,18 @@ namespace Tests
             server.Start();
 
             Assert.True(Until(() => !view.screenLoading.gameObject.activeSelf && server.Served > served));
+            Frames(0.2f);
+            Assert.Equal(servedIn20Frames, ServedIn(20));
+        }
+
+        private int ServedIn(int frames)
+        {
+            var served = server.Served;
+            for (var i = 0; i < frames; i++)
+            {
+                Player.RunFrame();
+            }
+            return server.Served - served;
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace Tests
         protected readonly FrameServer server = new FrameServer();
         protected readonly PlateApi plateApi = new PlateApi();
         protected readonly GrpcStreamView view;
+        private readonly StringWriter log = new StringWriter();
 
         protected ScreenTest()
         {
@@ -98,8 +99,18 @@ namespace Tests
             {
                 PlayerPrefs.DeleteKey($"connectionkeyhost_{i}");
             }
+            Console.SetError(log);
             view = ExampleScene.Build();
             Player.Wake();
+        }
+
+        /// <summary>What the screen logged through Debug since the test began.</summary>
+        protected string Log
+        {
+            get
+            {
+                lock (Console.Error) return log.ToString();
+            }
         }
 
         protected List<StatusModel> StatusRows =>
