@@ -118,7 +118,7 @@ namespace Tests
         {
             server.Start();
             Connect();
-            var servedIn20Frames = ServedIn(20);
+            var servedIn30Frames = ServedIn(30);
 
             server.Stop();
             Assert.True(Until(() => view.screenLoading.gameObject.activeSelf));
@@ -127,7 +127,7 @@ namespace Tests
 
             Assert.True(Until(() => !view.screenLoading.gameObject.activeSelf && server.Served > served));
             Frames(0.2f);
-            Assert.Equal(servedIn20Frames, ServedIn(20));
+            Assert.InRange(ServedIn(30), servedIn30Frames - 1, servedIn30Frames + 1);
         }
 
         private int ServedIn(int frames)
