@@ -58,7 +58,7 @@ namespace MrGrpcStreamView {
             }
          }
          else {
-            Debug.LogError("[ConnectionInfoPool] ShowSavedConnectionList data NULL");
+            Debug.LogError($"{TAG} ShowSavedConnectionList data NULL");
          }
       }
 
@@ -133,7 +133,7 @@ namespace MrGrpcStreamView {
          Debug.Log($"{TAG} SetList before count : {infoList.Count}");
 
          if (infoList.Count < 1) {
-            Debug.LogError("[ConnectionInfoPool] SetList no data");
+            Debug.LogError($"{TAG} SetList no data");
             return;
          }
 
@@ -152,7 +152,7 @@ namespace MrGrpcStreamView {
          Debug.Log($"{TAG} SetList before count : {infoList.Count}");
 
          if (infoList.Count < 1) {
-            Debug.LogError("[ConnectionInfoPool] SetList no data");
+            Debug.LogError($"{TAG} SetList no data");
             return;
          }
 

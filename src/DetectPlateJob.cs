@@ -103,12 +103,12 @@ namespace MrGrpcStreamView {
         /// </summary>
         private void Log(string msg) {
             DefaultNamespace.SingletonPattern<DefaultNamespace.Logger>.Instance.LogToFileWithTimeStamp(
-                "[DetectPlateJob] " + msg);
+                $"{TAG} {msg}");
         }
 
         private void LogError(string msg) {
             DefaultNamespace.SingletonPattern<DefaultNamespace.Logger>.Instance.LogToFileWithTimeStamp(
-                "[DetectPlateJob] " + msg);
+                $"{TAG} {msg}");
         }
     }
 }

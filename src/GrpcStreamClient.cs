@@ -97,7 +97,7 @@ namespace MrGrpcStreamView {
         
         private void CheckServer() {
             if (authToken == null) {
-                throw new Exception("GrpcStreamClient CheckServer authToken can not be null");  
+                throw new Exception($"{TAG} CheckServer authToken can not be null");  
             }
             
             Debug.Log($"{TAG} CheckServer retryCount : {retryCount}, interval : {RETRY_INTERVAL}");
@@ -133,7 +133,7 @@ namespace MrGrpcStreamView {
                     }
                 }
                 catch (ThreadInterruptedException e) {
-                    Debug.Log($"GrpcStreamClient CheckServer Stop");
+                    Debug.Log($"{TAG} CheckServer Stop");
                 }
                 
             

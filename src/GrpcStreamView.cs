@@ -26,7 +26,7 @@ namespace MrGrpcStreamView
          */
         public int CHANNEL = 1;
         [SerializeField]
-        public string HOST = "localhost";
+        public string HOST = LOCALHOST;
         [SerializeField] 
         public int PORT = 1004;
         [Tooltip("Value for WaitForSecond")]
@@ -109,7 +109,7 @@ namespace MrGrpcStreamView
                 Debug.LogError(GetType().Name + " MosScrollViewItemContainer is NULL");
             }
 
-            var hostTemp = SingletonPattern<PlayerPrefsHelper>.Instance.GetString("host", "localhost");
+            var hostTemp = SingletonPattern<PlayerPrefsHelper>.Instance.GetString("host", LOCALHOST);
             var portTemp = SingletonPattern<PlayerPrefsHelper>.Instance.GetInt("port", 1004);
             inputHost.text = hostTemp;
             inputPort.text = $"{portTemp}";
@@ -490,7 +490,7 @@ namespace MrGrpcStreamView
             {
                 UnityMainThreadDispatcher.Instance().Enqueue(() =>
                 {
-                    if (result == -111)
+                    if (result == GrpcStreamClient.SERVER_READY)
                     {
                         Debug.Log("CheckServer ready");
                         isCheckingServer = false;
