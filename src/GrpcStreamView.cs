@@ -109,10 +109,8 @@ namespace MrGrpcStreamView
                 Debug.LogError(GetType().Name + " MosScrollViewItemContainer is NULL");
             }
 
-            var hostTemp = SingletonPattern<PlayerPrefsHelper>.Instance.GetString("host", LOCALHOST);
-            var portTemp = SingletonPattern<PlayerPrefsHelper>.Instance.GetInt("port", 1004);
-            inputHost.text = hostTemp;
-            inputPort.text = $"{portTemp}";
+            inputHost.text = SingletonPattern<PlayerPrefsHelper>.Instance.GetString("host", LOCALHOST);
+            inputPort.text = SingletonPattern<PlayerPrefsHelper>.Instance.GetInt("port", 1004).ToString();
             
             screenInfoTxt.text = "";
             fpsTxt.text = "";
@@ -195,10 +193,9 @@ namespace MrGrpcStreamView
             streamImage.color = new Color32(255, 255, 255, 255);
 
             // init token
-            var tokenTemp = $"ct_{DateTime.Now}";
             streamingToken = new AuthToken
             {
-                Token = tokenTemp,
+                Token = $"ct_{DateTime.Now}",
                 Channel = CHANNEL,
                 ImageWidth = streamWidth,
                 ImageHeight = streamHeight
@@ -348,8 +345,7 @@ namespace MrGrpcStreamView
                 {
                     if (!string.IsNullOrEmpty(carDetectedModel.plate))
                     {
-                        var tmsg = $"차량 진입 인식 - 검출 [plate : {carDetectedModel.plate}], [confidence : {carDetectedModel.confidence}]";
-                        AddStatusString(tmsg);
+                        AddStatusString($"차량 진입 인식 - 검출 [plate : {carDetectedModel.plate}], [confidence : {carDetectedModel.confidence}]");
                         isCarDetected = true;
                         if (currentData != null && currentData.Length > 0)
                         {
@@ -362,8 +358,7 @@ namespace MrGrpcStreamView
                     else
                     {
                         LogError("CarDetected number is NULL");
-                        var tmsg = $"차량 진입 인식 - 검출 실패";
-                        AddStatusString(tmsg, StatusModel.MSG_TYPE_ERROR);
+                        AddStatusString($"차량 진입 인식 - 검출 실패", StatusModel.MSG_TYPE_ERROR);
                     }
                     Log($"OnPlateDetected result => {carDetectedModel}");
                 }
