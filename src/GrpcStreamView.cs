@@ -211,7 +211,7 @@ namespace MrGrpcStreamView
 
         private IEnumerator GrpcStreamProcedure()
         {
-            startSec = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
+            startMillis = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
             streamData = gsClient.GetStreaming(streamingToken);
             if (streamData != null)
             {
@@ -262,16 +262,16 @@ namespace MrGrpcStreamView
                     isShowingScreen = false;
                 }
 
-                endSec = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
-                var centiseTemp = 0;
-                if (endSec > startSec)
+                endMillis = (int) DateTime.Now.TimeOfDay.TotalMilliseconds;
+                var elapsedMillis = 0;
+                if (endMillis > startMillis)
                 {
-                    centiseTemp = endSec - startSec;
+                    elapsedMillis = endMillis - startMillis;
                 }
 
-                if (centiseTemp > 0)
+                if (elapsedMillis > 0)
                 {
-                    var fps = 1000 / centiseTemp;
+                    var fps = 1000 / elapsedMillis;
                     if (fps < 0)
                     {
                         fps = 0;
@@ -581,8 +581,8 @@ namespace MrGrpcStreamView
         private static CarDetectedModel carDetectedModel;
         private Coroutine delayCoroutine;
 
-        private int startSec;
-        private int endSec;
+        private int startMillis;
+        private int endMillis;
         private WaitForSeconds WFS;
 
         private bool apiCallManually;
