@@ -4,7 +4,7 @@ namespace MrGrpcStreamView
     {
         public string uuid { get; set; }
         public string creditMonthUsed { get; set; }
-        public string creditMothTotal { get; set; }
+        public string creditMonthTotal { get; set; }
         public string dataType { get; set; }
         public string epochTime { get; set; }
         public string plate { get; set; }
@@ -14,7 +14,7 @@ namespace MrGrpcStreamView
         public override string ToString()
         {
             return
-                $"[uuid:{uuid}], [creditMonthUsed:{creditMonthUsed}], [creditMonthTotal:{creditMothTotal}], [datatype:{dataType}], [epochTime:{epochTime}], [plate:{plate}], [confidence:{confidence}]";
+                $"[uuid:{uuid}], [creditMonthUsed:{creditMonthUsed}], [creditMonthTotal:{creditMonthTotal}], [datatype:{dataType}], [epochTime:{epochTime}], [plate:{plate}], [confidence:{confidence}]";
         }
     }
 }

@@ -67,7 +67,7 @@ namespace MrGrpcStreamView {
                             var info = new CarDetectedModel() {
                                 uuid = uuid,
                                 creditMonthUsed = creditMonthUsed,
-                                creditMothTotal = creditMonthTotal,
+                                creditMonthTotal = creditMonthTotal,
                                 dataType = dataType,
                                 epochTime = epochTime,
                                 plate = plate,

@@ -386,7 +386,7 @@ namespace MrGrpcStreamView
             Debug.Log($"<<<<< WaitNextDetect end : {canGetDetectedOfDelay}");
         }
 
-        private IEnumerator UpdateLogFromeThread(string message)
+        private IEnumerator UpdateLogFromThread(string message)
         {
             AddStatusString(message);
 

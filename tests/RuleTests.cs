@@ -36,7 +36,7 @@ namespace Tests
 
             Assert.Equal(new[] {("12GA3456", "90.5"), ("34NA7890", "80.25")}, models.Select(m => (m.plate, m.confidence)));
             Assert.All(models, m => Assert.Equal(("u-1", "alpr_results", "1700000000000", "7", "1000"),
-                (m.uuid, m.dataType, m.epochTime, m.creditMonthUsed, m.creditMothTotal)));
+                (m.uuid, m.dataType, m.epochTime, m.creditMonthUsed, m.creditMonthTotal)));
             Assert.Equal("AQID", plateApi.LastBody);
         }
 
