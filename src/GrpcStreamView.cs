@@ -216,10 +216,10 @@ namespace MrGrpcStreamView
             if (streamData != null)
             {
                 ParseUtil.ParseStringToInt(streamData.Token, -1);
+                // Warn image is frame buffer, we need to jump to UnityMain to render the image
+                yield return Ninja.JumpToUnity;
                 if (streamData.Image != null && streamData.Image.Length > 0)
                 {
-                    // Warn image is frame buffer, we need to jump to UnityMain to render the image
-                    yield return Ninja.JumpToUnity;
                     // get the image data
                     byte[] data = streamData.Image.ToByteArray();
                     ImageConversion.LoadImage(tex, data);
@@ -257,7 +257,6 @@ namespace MrGrpcStreamView
                 }
                 else
                 {
-                    yield return Ninja.JumpToUnity;
                     Debug.LogError("GrpcStreamProcedure streamData NULL");
                     isShowingScreen = false;
                 }
